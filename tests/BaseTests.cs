@@ -21,14 +21,15 @@ namespace ConverteIVACaixa2026.Tests
         [Fact]
         public void RegistryHelper_FindsProductInstancesAndPath()
         {
+            // Mono keeps registry key names in lower case.
             const string root = @"SOFTWARE\Wow6432Node\DRAROTRO\SGP999";
-            using (var adm = Registry.LocalMachine.CreateSubKey(root + @"\TESTE\ADM"))
+            using (var adm = Registry.LocalMachine.CreateSubKey(root + @"\teste\ADM"))
                 adm.SetValue("PERCURSOCONFIG", "/srv/config");
             try
             {
-                Assert.Equal(new[] { "TESTE" }, RegistryHelper.DrarotroInstances("999", Enums.LinhaProdutos.lpProfissional));
+                Assert.Equal(new[] { "teste" }, RegistryHelper.DrarotroInstances("999", Enums.LinhaProdutos.lpProfissional));
                 Assert.Equal(Enums.LinhaProdutos.lpProfissional, RegistryHelper.GetLinhaProduct("999"));
-                Assert.Equal("/srv/config", RegistryHelper.DaPercurso("999", Enums.LinhaProdutos.lpProfissional, "TESTE"));
+                Assert.Equal("/srv/config", RegistryHelper.DaPercurso("999", Enums.LinhaProdutos.lpProfissional, "teste"));
                 Assert.False(RegistryHelper.ExistDrarotroProdut("999", Enums.LinhaProdutos.lpEvolution));
                 Assert.Null(RegistryHelper.DrarotroInstances("999", Enums.LinhaProdutos.lpEvolution));
             }
