@@ -153,10 +153,10 @@ namespace DRAROTRO.Connectors.Erp10
                         // normal login.
                         switch (action)
                         {
-                            case Base.Interfaces.IxrirenLoginAction.Continue:
+                            case Base.Interfaces.IxrirenLoginAction.UseSaved:
                                 loginData = savedResult;
                                 break;
-                            case Base.Interfaces.IxrirenLoginAction.NewAccount:
+                            case Base.Interfaces.IxrirenLoginAction.ChangeAccount:
                                 forceRelogin = true;
                                 break;
                             case Base.Interfaces.IxrirenLoginAction.Cancel:
@@ -215,7 +215,7 @@ namespace DRAROTRO.Connectors.Erp10
             _Context.Version = "100";
             // The product line is read from the registry for version "100", and the Inicializa
             // overloads that take a line override it.
-            _Context.LinhaProdutos = RegistryHelper.GetLinhaProduct(_Context.Version);
+            _Context.LinhaProdutos = (StdBETipos.EnumTipoPlataforma)RegistryHelper.GetLinhaProduct(_Context.Version);
         }
         public Engine(string Instancia)
             : this()

@@ -180,7 +180,7 @@ namespace DRAROTRO.Connectors.Erp10
         public void InicializaMotorADM(DRAROTRO.Connectors.Base.Helpers.Enums.LinhaProdutos linha, string version = "", string instancia = "DEFAULT")
         {
             this.Version = version;
-            this.LinhaProdutos = linha;
+            this.LinhaProdutos = (StdBETipos.EnumTipoPlataforma)linha;
             this.Instancia = instancia;
 
             InicializaMotorADM();

@@ -39,7 +39,7 @@ namespace DRAROTRO.Connectors.Erp10
         internal clsErpBS(ref EngineContext ctx)
         {
             context = ctx;
-            contabilidade = new ERP.Contabilidade.clsContabilidade(ref ctx);
+            contabilidade = new clsContabilidade(ref ctx);
         }
 
         #endregion
