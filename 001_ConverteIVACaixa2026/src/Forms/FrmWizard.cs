@@ -447,7 +447,7 @@ namespace ConverteIVACaixa2026.Forms
             // The field is read into a local first because HideSavedSessionUI sets _ssoTcs to
             // null. TrySetResult is used instead of SetResult so a second click on an already
             // completed task does not throw.
-            btnSSO.Click += (s, e) => { var tcs = _ssoTcs; HideSavedSessionUI(); tcs?.TrySetResult(IxrirenLoginAction.Continue); };
+            btnSSO.Click += (s, e) => { var tcs = _ssoTcs; HideSavedSessionUI(); tcs?.TrySetResult(IxrirenLoginAction.UseSaved); };
             pnlSessaoGuardada.Controls.Add(btnSSO);
 
             // Links: "Cancelar sessão" | "Mudar de conta"
@@ -458,8 +458,8 @@ namespace ConverteIVACaixa2026.Forms
                 AutoSize = true, Location = new Point(0, 90),
                 LinkBehavior = LinkBehavior.HoverUnderline
             };
-            // Same capture-then-hide order as the continue button. This one answers Logout.
-            lnkCancelar.LinkClicked += (s, e) => { var tcs = _ssoTcs; HideSavedSessionUI(); tcs?.TrySetResult(IxrirenLoginAction.Logout); };
+            // Same capture-then-hide order as the continue button. This one answers Cancel.
+            lnkCancelar.LinkClicked += (s, e) => { var tcs = _ssoTcs; HideSavedSessionUI(); tcs?.TrySetResult(IxrirenLoginAction.Cancel); };
             pnlSessaoGuardada.Controls.Add(lnkCancelar);
 
             var lblSep2 = new Label
@@ -487,8 +487,8 @@ namespace ConverteIVACaixa2026.Forms
                 AutoSize = true, Location = new Point(268, 90),
                 LinkBehavior = LinkBehavior.HoverUnderline
             };
-            // Same capture-then-hide order. This one answers ChangeUser.
-            lnkChangeUser.LinkClicked += (s, e) => { var tcs = _ssoTcs; HideSavedSessionUI(); tcs?.TrySetResult(IxrirenLoginAction.ChangeUser); };
+            // Same capture-then-hide order. This one answers ChangeAccount.
+            lnkChangeUser.LinkClicked += (s, e) => { var tcs = _ssoTcs; HideSavedSessionUI(); tcs?.TrySetResult(IxrirenLoginAction.ChangeAccount); };
             pnlSessaoGuardada.Controls.Add(lnkChangeUser);
 
             // Painel de login tradicional (oculto por defeito)
