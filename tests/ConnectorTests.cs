@@ -90,6 +90,14 @@ namespace ConverteIVACaixa2026.Tests
         }
 
         [Fact]
+        public void ValidaLoginUtilizador_RightPasswordIsValid_WrongIsNot()
+        {
+            var adm = (clsCriaMotorAdm)Login("", "admin", "admin").Administrador;
+            Assert.True(adm.ValidaLoginUtilizador("maria", "maria123"));
+            Assert.False(adm.ValidaLoginUtilizador("maria", "errada"));
+        }
+
+        [Fact]
         public void Consulta_ReadsTheCompany_AndARolledBackInsertIsGone()
         {
             var erp = Login("DEMO", "admin", "admin").ERP;

@@ -54,6 +54,13 @@ namespace ConverteIVACaixa2026.Tests
         }
 
         [Fact]
+        public void Manual_IsBesideTheBuiltWizard()
+        {
+            string pdf = Path.Combine(Path.GetDirectoryName(typeof(Forms.FrmWizard).Assembly.Location), "Manual", "ConverteIVACaixa2026.pdf");
+            Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+        }
+
+        [Fact]
         public void RuntimeHelper_FindsInstalledProductAndItsInstance()
         {
             var produto = Assert.Single(RuntimeHelper.GetInstalledProducts());

@@ -919,11 +919,11 @@ namespace ConverteIVACaixa2026.Forms
                     }
                     if (ci != null && !ci.Criar)
                     {
-                        // Limpa conta IVA das linhas que referenciam esta conta
+                        // Limpa conta IVA das linhas da mesma empresa que referenciam esta conta
                         string novaConta = (ci.NovaContaCodigo ?? string.Empty).Trim();
                         foreach (var iv in _ivasNovas)
                         {
-                            if (string.Equals((iv.NovaContaIva ?? string.Empty).Trim(),
+                            if (iv.EmpresaCodigo == ci.EmpresaCodigo && string.Equals((iv.NovaContaIva ?? string.Empty).Trim(),
                                               novaConta, StringComparison.OrdinalIgnoreCase))
                                 iv.NovaContaIva = string.Empty;
                         }

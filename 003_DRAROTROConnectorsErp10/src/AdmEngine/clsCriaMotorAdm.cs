@@ -62,9 +62,10 @@ namespace DRAROTRO.Connectors.Erp10.AdmEngine
 
         public bool ValidaLoginUtilizador(string Utilizador, string Password)
         {
-            // Only the "user exists" outcome counts as valid; every other login result gives
-            // false.
-            return (Context.MotorAdm.Utilizadores.Login(Utilizador, Password, false) == clsUtilizadores.EnumLogin.EnumLogin_UtilizadorExiste);
+            // A right login and the "user exists" outcome count as valid; every other login result
+            // gives false.
+            var login = Context.MotorAdm.Utilizadores.Login(Utilizador, Password, false);
+            return (login == clsUtilizadores.EnumLogin.loginOk || login == clsUtilizadores.EnumLogin.EnumLogin_UtilizadorExiste);
         }
 
         public object EditaUtilizador(string Utilizador)
