@@ -5,8 +5,9 @@ cd "$(dirname "$0")/.."
 dotnet build ConverteIVACaixa2026.slnx -nologo -v q -clp:ErrorsOnly || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 out=$(mktemp)
+# -noappdomain: unloading the tests' AppDomain under Mono can deadlock against a pooled connection's timer.
 mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
-    tests/bin/Debug/ConverteIVACaixa2026.Tests.dll -noshadow -parallel none "$@" | tee "$out"
+    tests/bin/Debug/ConverteIVACaixa2026.Tests.dll -noshadow -noappdomain -parallel none "$@" | tee "$out"
 rc=${PIPESTATUS[0]}
 total=$(grep -oP 'Total: \K[0-9]+' "$out" | tail -1)
 failed=$(grep -oP 'Failed: \K[0-9]+' "$out" | tail -1)
