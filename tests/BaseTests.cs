@@ -50,6 +50,7 @@ namespace ConverteIVACaixa2026.Tests
             t.Columns.Add("Desconhecida", typeof(string));
             t.Rows.Add("DEMO", 2026L, "Inactiva", "outro", "x");
             t.Rows.Add("ALFA", null, "Activa", null, null);
+            t.Rows.Add("BETA", 2025L, null, null, null);
 
             var a = DataConvert.ConvertDataRowToEntity<Linha>(t.Rows[0]);
             var b = DataConvert.ConvertDataRowToEntity<Linha>(t.Rows[1]);
@@ -59,6 +60,7 @@ namespace ConverteIVACaixa2026.Tests
             Assert.Equal(Estado.Inactiva, a.Estado);
             Assert.Equal("fixo", a.SoLeitura);
             Assert.Null(b.Ano);
+            Assert.Equal(Estado.Activa, DataConvert.ConvertDataRowToEntity<Linha>(t.Rows[2]).Estado);
         }
 
         [Fact]

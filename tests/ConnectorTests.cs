@@ -111,6 +111,10 @@ namespace ConverteIVACaixa2026.Tests
         }
 
         [Fact]
+        public void ReconstrucaoAcumulados_WithoutAnOpenCompany_Fails()
+            => Assert.ThrowsAny<Exception>(() => Login("", "admin", "admin").ERP.Contabilidade.ReconstrucaoAcumulados(2026));
+
+        [Fact]
         public void ValidaLicencaModulo_IsRefused()
         {
             var engine = Login("DEMO", "admin", "admin");

@@ -38,6 +38,9 @@ namespace ConverteIVACaixa2026.Tests
             Assert.Null(SessionConfigHelper.LoadFromFile(path));
             File.Delete(path);
             Assert.Null(SessionConfigHelper.LoadFromFile(path));
+            var xml = new StringWriter();
+            new System.Xml.Serialization.XmlSerializer(typeof(ErpContext)).Serialize(xml, new ErpContext { UserLogin = "admin", UserPassword = "segredo" });
+            Assert.DoesNotContain("segredo", xml.ToString());
         }
 
         [Fact]

@@ -38,7 +38,8 @@ namespace DRAROTRO.Connectors.Erp10
                 _Context = new EngineContext();
             }
 
-            Context.AbrePlataforma("ERP", Context.Instancia);
+            if (!Context.AbrePlataforma("ERP", Context.Instancia))
+                throw new Exception("Erro ao iniclializar Plaforma");
         }
 
         private StdBE100.StdBETipos.EnumTipoPlataforma ConverteLinhaProduto(int linha)

@@ -189,7 +189,7 @@ namespace DRAROTRO.Connectors.Erp10
         /// <summary>Inicializa o motor de ADM sem motor de dados</summary>
         public void InicializaMotorADM()
         {
-            // Failures are swallowed; AdmEngine and MotorAdm may then be null or only half set.
+            // A failure reaches the caller, which would otherwise go on without an ADM engine.
             try
             {
                 _AdmEngine = new clsCriaMotorAdm();
@@ -197,6 +197,7 @@ namespace DRAROTRO.Connectors.Erp10
             }
             catch
             {
+                throw;
             }
         }
 

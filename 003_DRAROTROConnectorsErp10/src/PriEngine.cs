@@ -132,8 +132,20 @@ namespace DRAROTRO.Connectors.Erp10
                 {
                     // The company is opened in the ERP engine as well as on the platform;
                     // extensions load only after that, since they need an open company.
-                    objErpBS.AbreEmpresaTrabalho(objTipoPlataforma, Company, User, Password, default(StdBETipos.EmunTipoLigacao), null, Instancia, true);
-                    TryInitializeExtensibility(objErpBS);
+                    try
+                    {
+                        objErpBS.AbreEmpresaTrabalho(objTipoPlataforma, Company, User, Password, default(StdBETipos.EmunTipoLigacao), null, Instancia, true);
+                        // A missing Extensibility assembly fails when TryInitializeExtensibility is
+                        // compiled, before its own try, so it is caught here.
+                        try { TryInitializeExtensibility(objErpBS); }
+                        catch (FileNotFoundException) { }
+                    }
+                    catch
+                    {
+                        // The platform is neither kept nor stored, so it is closed again.
+                        objPlatBS.FechaPlataformaEx();
+                        throw;
+                    }
                 }
 
                 //inicializa a engine a Platform (access)
@@ -159,8 +171,8 @@ namespace DRAROTRO.Connectors.Erp10
         {
             try
             {
-                // Only load failures are ignored; other exceptions from Initialize or
-                // LoadExtensions propagate and abort CreateContext.
+                // Only load failures (including a missing dependency) are ignored; other
+                // exceptions from Initialize or LoadExtensions propagate and abort CreateContext.
                 var extensibility = new ExtensibilityService();
                 extensibility.Initialize(motor, null);
                 if (extensibility.IsOperational)
@@ -171,6 +183,7 @@ namespace DRAROTRO.Connectors.Erp10
             catch (TypeLoadException) { }
             catch (MissingMethodException) { }
             catch (FileLoadException) { }
+            catch (FileNotFoundException) { }
         }
 
         /// <summary>aplicacao deve criar o contexto antes de acessar a engine : Engine e Platform</summary>

@@ -120,6 +120,8 @@ namespace DRAROTRO.Connectors.Erp10
             }
             catch (Exception)
             {
+                // The caller must know that the totals were not rebuilt.
+                throw;
             }
         }
         #endregion Reconstrucao Acumulados

@@ -153,7 +153,7 @@ namespace DRAROTRO.Connectors.Erp10
             comercial = null;
             contabilidade = null;
             contabilidadeNaoOrganizada = null;
-            base.DisposeManagedResources();
+            base.DisposeUnmanagedResources();
         }
 
         #endregion

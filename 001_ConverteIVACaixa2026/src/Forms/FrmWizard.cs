@@ -1280,6 +1280,10 @@ namespace ConverteIVACaixa2026.Forms
         // ─────────────────────────────────────────────────────────────────────
         private void NavigateTo(int page)
         {
+            // While Executar runs, the pages stay put: the run reads the lists and messages that
+            // Contabilidade would reload or change.
+            if (_execCts != null) return;
+
             // Commit any pending grid edit before leaving Contabilidade (safety net for any nav path)
             if (_currentPage == 2 && page != 2)
                 CommitGridEdits();
@@ -1299,6 +1303,10 @@ namespace ConverteIVACaixa2026.Forms
                 // Later pages read AppSession.EmpresasSelecionadas, so the list is rebuilt from
                 // the current ticks before leaving.
                 SyncSelectedEmpresas();
+                // A validation made for another year or set of companies no longer applies.
+                if (_validated && ShouldReloadContabilidadeData(_prefixoAntigoCarregado, _prefixoNovoCarregado,
+                        _ivaPrefixoAntigoCarregado, _ivaPrefixoNovoCarregado))
+                    InvalidateValidationResult();
             }
 
             // The page is recorded before switching, so the page-entry loaders and icon updates
@@ -1873,7 +1881,7 @@ namespace ConverteIVACaixa2026.Forms
                     return;
             }
 
-            CarregarDadosTodasEmpresas(pAnt, pNovo, ivaPAnt, ivaPNov);
+            if (!CarregarDadosTodasEmpresas(pAnt, pNovo, ivaPAnt, ivaPNov)) return;
 
             // Refresh the view for the currently displayed company
             if (cmbEmpresaContab.SelectedIndex >= 0 &&
@@ -1891,9 +1899,9 @@ namespace ConverteIVACaixa2026.Forms
 
         /// <summary>
         /// Carrega dados de todas as empresas selecionadas e os junta num único BindingList.
-        /// Chamado pelo botão Atualizar e ao entrar na tab Contabilidade.
+        /// Chamado pelo botão Atualizar e ao entrar na tab Contabilidade. Devolve false se falhou.
         /// </summary>
-        private void CarregarDadosTodasEmpresas(string pAnt, string pNovo, string ivaPAnt, string ivaPNov)
+        private bool CarregarDadosTodasEmpresas(string pAnt, string pNovo, string ivaPAnt, string ivaPNov)
         {
             int ano = AppSession.Ano;
             // AppSession takes these prefixes before loading starts, so it holds them even if the
@@ -1952,11 +1960,15 @@ namespace ConverteIVACaixa2026.Forms
                 // The last session is saved automatically only after a load that succeeded.
                 var autoCfg = BuildCurrentConfig();
                 SessionConfigHelper.SaveLastSession(autoCfg);
+                return true;
             }
             catch (Exception ex)
             {
+                // The lists were cleared and may be partly refilled, so no earlier validation holds.
+                InvalidateValidationResult();
                 XtraMessageBox.Show("Erro ao carregar dados: " + ex.Message, "Erro",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
             finally
             {

@@ -56,8 +56,9 @@ namespace ConverteIVACaixa2026.Models
         public string Company { get; set; }
         public string UserLogin { get; set; }
         /// <summary>
-        /// This property is included in XML serialisation.
+        /// Excluded from XML serialisation, so the password is never written to disk.
         /// </summary>
+        [XmlIgnore]
         public string UserPassword { get; set; }
         public string DefaultWorkingPath { get; set; }
         public bool IntegratedSecurity { get; set; }

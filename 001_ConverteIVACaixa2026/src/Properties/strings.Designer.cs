@@ -31,12 +31,11 @@ namespace ConverteIVACaixa2026.Properties
             {
                 global::System.Reflection.Assembly asm = global::System.Reflection.Assembly.GetExecutingAssembly();
                 string resourcePath = "ConverteIVACaixa2026.Images." + resourceName;
-                using (global::System.IO.Stream stream = asm.GetManifestResourceStream(resourcePath))
+                // The stream is left open: the bitmap reads from it for as long as the bitmap lives.
+                global::System.IO.Stream stream = asm.GetManifestResourceStream(resourcePath);
+                if (stream != null)
                 {
-                    if (stream != null)
-                    {
-                        return new global::System.Drawing.Bitmap(stream);
-                    }
+                    return new global::System.Drawing.Bitmap(stream);
                 }
             }
             catch { }

@@ -307,7 +307,8 @@ namespace DRAROTRO.Connectors.Base.Helpers
                     if (val == DBNull.Value) val = null;
 
 
-                    if (IsPropertyEnumType(pInfo))
+                    // A null enum column takes the conversion branch below, which sets the default.
+                    if (IsPropertyEnumType(pInfo) && val != null)
                     {
                         // enums serialize/deserializ based on member name.  if the database value is an int,
                         // we need to parse rather than convert

@@ -8,10 +8,9 @@ namespace DRAROTRO.Connectors.Base.Helpers
     {
         public static T GetValue<T>(string registryKeyPath, string value, T defaultValue = default(T))
         {
-            // If the key path does not exist, Registry.GetValue returns null instead of
-            // defaultValue; defaultValue applies only when the key exists but the value is
-            // missing.
-            return (T)Registry.GetValue(registryKeyPath, value, defaultValue);
+            // If the key path does not exist, Registry.GetValue returns null, so defaultValue
+            // is returned then too.
+            return (T)(Registry.GetValue(registryKeyPath, value, defaultValue) ?? defaultValue);
         }
 
         /// <summary>
@@ -67,14 +66,17 @@ namespace DRAROTRO.Connectors.Base.Helpers
         public static RegistryKey DrarotroInstanceKey(string ErpVersion, Enums.LinhaProdutos linha = Enums.LinhaProdutos.lpProfissional, string instancia = "DEFAULT")
         {
             // The product key must exist, or OpenSubKey is called on null.
-            return DrarotroKey(ErpVersion, linha).OpenSubKey(string.Format(@"{0}\", instancia));
+            using (RegistryKey produto = DrarotroKey(ErpVersion, linha))
+                return produto.OpenSubKey(string.Format(@"{0}\", instancia));
         }
 
         public static string DaPercurso(string ErpVersion, Enums.LinhaProdutos linha = Enums.LinhaProdutos.lpProfissional, string instancia = "DEFAULT")
         {
             // The instance, its ADM subkey and the PERCURSOCONFIG value must all exist, or this
             // line throws.
-            return DrarotroInstanceKey(ErpVersion, linha,instancia).OpenSubKey(string.Format(@"ADM\", instancia)).GetValue("PERCURSOCONFIG").ToString();
+            using (RegistryKey instanceKey = DrarotroInstanceKey(ErpVersion, linha,instancia))
+            using (RegistryKey admKey = instanceKey.OpenSubKey(string.Format(@"ADM\", instancia)))
+                return admKey.GetValue("PERCURSOCONFIG").ToString();
         }
 
         public static string DaPercursoCommonFiles(string ErpVersion, Enums.LinhaProdutos linha = Enums.LinhaProdutos.lpProfissional, string instancia = "DEFAULT")
@@ -83,8 +85,9 @@ namespace DRAROTRO.Connectors.Base.Helpers
             string LinhaProdutos = GetLinhaProduct(linha);
             string percursoCommonFiles = string.Empty;
 
-            // Which path is built depends only on whether this subkey exists.
-            RegistryKey drarotroWindowsService = drarotroRegistryKey.OpenSubKey("WindowsService100");
+            // Which path is built depends only on whether this subkey exists; without the suite's
+            // root key there is none either.
+            RegistryKey drarotroWindowsService = drarotroRegistryKey?.OpenSubKey("WindowsService100");
 
             //windows Instalation
             if (drarotroWindowsService == null)
@@ -111,6 +114,8 @@ namespace DRAROTRO.Connectors.Base.Helpers
             }
 
 
+            drarotroWindowsService?.Dispose();
+            drarotroRegistryKey?.Dispose();
             drarotroWindowsService = null;
             return percursoCommonFiles;
         }
@@ -225,11 +230,12 @@ namespace DRAROTRO.Connectors.Base.Helpers
         {
             try
             {
-                RegistryKey Tool = DrarotroKey(ErpVersion, linha);
+                using (RegistryKey Tool = DrarotroKey(ErpVersion, linha))
+                {
+                    if (Tool == null) return null;
 
-                if (Tool == null) return null;
-
-                return Tool.GetSubKeyNames();
+                    return Tool.GetSubKeyNames();
+                }
             }
             catch
             {
@@ -242,7 +248,8 @@ namespace DRAROTRO.Connectors.Base.Helpers
         /// </summary>
         public static bool ExistDrarotroProdut(string ErpVersion, Enums.LinhaProdutos linha = Enums.LinhaProdutos.lpProfissional)
         {
-            return DrarotroKey(ErpVersion, linha) != null;
+            using (RegistryKey key = DrarotroKey(ErpVersion, linha))
+                return key != null;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace DRAROTRO.Connectors.Base.Interfaces.Modules.Comercial
         /// <summary>Actualiza um artigo na tabela de artigos.</summary>
         void Actualiza(object clsArtigo, string strAvisos = "");
         /// <summary>Verifica se pode ser actualizado um artigo na tabela de artigos.</summary>
-        bool? ValidaActualizacao(object clsArtigo, string StrErro);
+        bool? ValidaActualizacao(object clsArtigo, ref string StrErro);
         /// <summary>Carrega a informação de um determinado artigo para o objecto do cliente.</summary>
         object Edita(string Artigo);
         /// <summary>Carrega a informação de um artigo para o objecto do cliente especifico para vendas.</summary>
@@ -32,7 +32,7 @@ namespace DRAROTRO.Connectors.Base.Interfaces.Modules.Comercial
         /// <summary>Elimina um artigo da tabela de artigos.</summary>
         void Remove(string Artigo);
         /// <summary>Verifica se pode ser removido um determinado artigo da tabela de artigos.</summary>
-        bool? ValidaRemocao(string Artigo, string StrErro);
+        bool? ValidaRemocao(string Artigo, ref string StrErro);
         /// <summary>Carrega os dados das tabelas relacionadas com o artigo para o objecto .NET.</summary>
         object PreencheDadosRelacionados(object clsArtigo);
         /// <summary>Devolve um atributo de um artigo existente na tabela de artigos.</summary>

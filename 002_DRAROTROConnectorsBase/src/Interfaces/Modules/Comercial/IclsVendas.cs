@@ -64,7 +64,7 @@ namespace DRAROTRO.Connectors.Base.Interfaces.Modules.Comercial
         System.Nullable<bool> ImprimeDocumento(string TipoDoc, string Serie, int NumDoc, string Filial, short Numvias = 0, string NomeReport = "", bool SegundaVia = false, string DestinoPDF = "", short EntidadeFacturacao = 1);
 
         // Valida se os campos mínimos da documento de venda estão preenchidos
-        System.Nullable<bool> ValidaCamposSAFT(object Documento, string Erro);
+        System.Nullable<bool> ValidaCamposSAFT(object Documento, ref string Erro);
 
         // Calcula a data de vencimento de um documento
         System.Nullable<System.DateTime> CalculaDataVencimento(System.DateTime DataDoc, string CondPag, short Dias = 0, string TipoEntidade = null, string Entidade = null);
@@ -88,7 +88,7 @@ namespace DRAROTRO.Connectors.Base.Interfaces.Modules.Comercial
         void Remove(string Filial, string TipoDoc, string strSerie, int NumDoc);
 
         // Valida a remoção de um doc de venda
-        System.Nullable<bool> ValidaRemocao(string Filial, string TipoDoc, string strSerie, int NumDoc, string StrErro);
+        System.Nullable<bool> ValidaRemocao(string Filial, string TipoDoc, string strSerie, int NumDoc, ref string StrErro);
 
         // Verifica se o documento existe ou não
         System.Nullable<bool> Existe(string Filial, string TipoDoc, string strSerie, int NumDoc);
@@ -121,10 +121,10 @@ namespace DRAROTRO.Connectors.Base.Interfaces.Modules.Comercial
         object AdicionaLinha(object clsDocVenda, string Artigo, double Quantidade = 1d, string Armazem = "", string Localizacao = "", double PrecoUnitario = -1d, double Desconto = -1d, string Lote = "", double QntVariavelA = 0d, double QntVariavelB = 0d, double QntVariavelC = 0d, double DescEntidade = 0d, double Desc = 0d, short Arredondamento = 0, short ArredondaIva = 0, bool AdicionaArtigoAssociado = true, bool PrecoIvaIncluido = false, double PrecoTaxaIva = 0d);
 
         // Sugere o preco, desontos normais e de quantidade/escalao para um determinado artigo e quantidade
-        void SugerePrecoDesconto(System.DateTime DataDoc, string Moeda, string Cliente, string Artigo, string Unidade, double Quantidade, double FactorConversao, double PrecoUnit, double PrecoSugerido, bool IvaIncluido, double TaxaIva, double DescontoSugerido, double DescontoSugerido1, double DescontoSugerido2, double DescontoSugerido3, bool SugereSemRegras = true, bool SugerePreco = true, bool SugereDesc = true, bool SoComEscaloes = false);
+        void SugerePrecoDesconto(System.DateTime DataDoc, string Moeda, string Cliente, string Artigo, string Unidade, double Quantidade, double FactorConversao, double PrecoUnit, ref double PrecoSugerido, bool IvaIncluido, double TaxaIva, ref double DescontoSugerido, ref double DescontoSugerido1, ref double DescontoSugerido2, ref double DescontoSugerido3, bool SugereSemRegras = true, bool SugerePreco = true, bool SugereDesc = true, bool SoComEscaloes = false);
 
         // Sugere o preco, desontos normais e de quantidade/escalao para um determinado artigo e quantidade; em caso de usar contratos, pode usar o contrato passado
-        void SugerePrecoDescontoEX(System.DateTime DataDoc, string Moeda, string Cliente, string Artigo, string Contrato, string Unidade, double Quantidade, double FactorConversao, double PrecoUnit, double PrecoSugerido, bool IvaIncluido, double TaxaIva, double DescontoSugerido, double DescontoSugerido1, double DescontoSugerido2, double DescontoSugerido3, bool SugereSemRegras = true, bool SugerePreco = true, bool SugereDesc = true, bool SoComEscaloes = false);
+        void SugerePrecoDescontoEX(System.DateTime DataDoc, string Moeda, string Cliente, string Artigo, string Contrato, string Unidade, double Quantidade, double FactorConversao, double PrecoUnit, ref double PrecoSugerido, bool IvaIncluido, double TaxaIva, ref double DescontoSugerido, ref double DescontoSugerido1, ref double DescontoSugerido2, ref double DescontoSugerido3, bool SugereSemRegras = true, bool SugerePreco = true, bool SugereDesc = true, bool SoComEscaloes = false);
 
         // Obtem os dados do encargo financeiro para as retencoes na fonte aplicáveis no Doc para integrar posteriormente na conta corrente da entidade
         object CalculaRetencoes(object objVenda);
@@ -265,7 +265,7 @@ namespace DRAROTRO.Connectors.Base.Interfaces.Modules.Comercial
         string DaDocDestinoEstorno(string IDCabec);
 
         // Valida a alcaração dos dados bem como dos docs de liquidacao e estorno
-        System.Nullable<bool> ValidaActualizacao(object clsDocumentoVenda, object clsTabVenda, string SerieDocLiq, string StrErro, object clsSerie = null);
+        System.Nullable<bool> ValidaActualizacao(object clsDocumentoVenda, object clsTabVenda, string SerieDocLiq, ref string StrErro, object clsSerie = null);
 
         // Devolve o preço total do documento (venda e liquidação)
         System.Nullable<double> DaTotalDocumento(string strIdCabec);
