@@ -13,7 +13,7 @@ mono stubs/Erp10/bin/Debug/Erp10StandIn.exe setup --server "127.0.0.1,$port" || 
 if [ "${1:-}" = example ]; then
     mono examples/ConnectorExample/bin/Debug/ConnectorExample.exe "${@:2}"
 elif [ -n "${DISPLAY:-}" ]; then
-    mono 001_ConverteIVACaixa2026/bin/Debug/ConverteIVACaixa2026.exe
+    mono ConverteIVACaixa2026/bin/Debug/ConverteIVACaixa2026.exe
 else
-    xvfb-run -a -s "-screen 0 1400x1000x24" mono 001_ConverteIVACaixa2026/bin/Debug/ConverteIVACaixa2026.exe
+    xvfb-run -a -s "-screen 0 1400x1000x24" mono ConverteIVACaixa2026/bin/Debug/ConverteIVACaixa2026.exe
 fi
