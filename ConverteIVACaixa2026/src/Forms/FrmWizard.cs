@@ -319,8 +319,8 @@ namespace ConverteIVACaixa2026.Forms
                     // page 2 is disabled. The user then gets the "select at least one company"
                     // warning instead of an ignored click. Any other target must be the current
                     // page, an earlier one, or an enabled page.
-                    bool isLeavingCames = (idx == 2 && _currentPage == 1);
-                    if (idx <= _currentPage || isLeavingCames ||
+                    bool isLeavingEmpresas = (idx == 2 && _currentPage == 1);
+                    if (idx <= _currentPage || isLeavingEmpresas ||
                         (tabWizard != null && idx < tabWizard.TabPages.Count
                          && tabWizard.TabPages[idx].PageEnabled))
                         NavigateTo(idx);
@@ -866,9 +866,9 @@ namespace ConverteIVACaixa2026.Forms
             gcContasNovo.ViewCollection.Add(gvContasNovo);
             SetGridStyle(gvContasNovo);
             gvContasNovo.OptionsBehavior.Editable = true;
-            var repoCrCont = new RepositoryItemCheckEdit();
-            gcContasNovo.RepositoryItems.Add(repoCrCont);
-            AddCol(gvContasNovo, "Criar", Strings.ColCriar, 50, repoCrCont);
+            var repoCriarConta = new RepositoryItemCheckEdit();
+            gcContasNovo.RepositoryItems.Add(repoCriarConta);
+            AddCol(gvContasNovo, "Criar", Strings.ColCriar, 50, repoCriarConta);
             AddCol(gvContasNovo, "NovaContaCodigo", Strings.ColNovaConta, 100, null).OptionsColumn.ReadOnly = true;
             AddCol(gvContasNovo, "NovaDescricao", Strings.ColDescricao, 0, null).OptionsColumn.ReadOnly = true;
             AddCol(gvContasNovo, "TipoConta", Strings.ColTipo, 50, null).OptionsColumn.ReadOnly = true;
@@ -1330,8 +1330,8 @@ namespace ConverteIVACaixa2026.Forms
                 && _empresas               != null)
             {
                 int empCount = 0;
-                foreach (ConverteIVACaixa2026.Models.Empresa _emp in _empresas)
-                    if (_emp.Converter) empCount++;
+                foreach (var emp in _empresas)
+                    if (emp.Converter) empCount++;
                 bool hasEmp = empCount > 0;
                 if (_navIconsColor != null
                     && _navIconsColor.Length  > 2
@@ -1350,8 +1350,8 @@ namespace ConverteIVACaixa2026.Forms
                 && _navIconsColor != null && _navIconsGray != null)
             {
                 int pvC = 0, pvI = 0;
-                foreach (var _pv in _contasNovas) if (_pv.Criar) pvC++;
-                foreach (var _pv in _ivasNovas)   if (_pv.Criar) pvI++;
+                foreach (var pc in _contasNovas) if (pc.Criar) pvC++;
+                foreach (var iv in _ivasNovas)   if (iv.Criar) pvI++;
                 bool hasPv = pvC > 0 || pvI > 0;
                 // The active page keeps the coloured icon that StyleNavBtn gave it.
                 if (page != 3 && _navButtons[3] != null
@@ -1783,15 +1783,15 @@ namespace ConverteIVACaixa2026.Forms
                 cmbEmpresaContab.Properties.Items.Add(emp.Codigo + " - " + emp.Nome);
             txtAnoContab.Text = AppSession.Ano.ToString();
 
-            string pAnt = txtPrefixoNovo.Text.Trim();
-            string pNovo = txtPrefixoAntigo.Text.Trim();
+            string pNovo = txtPrefixoNovo.Text.Trim();
+            string pAnt = txtPrefixoAntigo.Text.Trim();
             string ivaPAnt = txtIvaPrefixoAntigo.Text.Trim();
             string ivaPNov = txtIvaPrefixoNovo.Text.Trim();
 
-            if (pAnt.Length == 4 && ivaPAnt.Length == 1 && ivaPNov.Length == 1 &&
-                ShouldReloadContabilidadeData(pNovo, pAnt, ivaPAnt, ivaPNov))
+            if (pNovo.Length == 4 && ivaPAnt.Length == 1 && ivaPNov.Length == 1 &&
+                ShouldReloadContabilidadeData(pAnt, pNovo, ivaPAnt, ivaPNov))
             {
-                CarregarDadosTodasEmpresas(pNovo, pAnt, ivaPAnt, ivaPNov);
+                CarregarDadosTodasEmpresas(pAnt, pNovo, ivaPAnt, ivaPNov);
             }
 
             if (cmbEmpresaContab.Properties.Items.Count > 0)
@@ -1851,7 +1851,7 @@ namespace ConverteIVACaixa2026.Forms
             if (!okPc) { Warn("Prefixo Novo (contas) deve ter exactamente 4 dígitos."); txtPrefixoNovo.Focus(); return; }
             // If the old IVA prefix is valid, the new one must be the invalid one, so it receives
             // focus.
-            if (!okIvaAnt || !okIvaNov) { Warn("Os prefixos IVA devem ter exactamente 1 dígito."); (okIvaAnt ? txtIvaPrefixoNovo : (Control)txtIvaPrefixoAntigo).Focus(); return; }
+            if (!okIvaAnt || !okIvaNov) { Warn("Os prefixos IVA devem ter exactamente 1 dígito."); (okIvaAnt ? txtIvaPrefixoNovo : txtIvaPrefixoAntigo).Focus(); return; }
 
             // The "unchanged" check compares only the four prefixes with the values last loaded.
             if (pAnt == _prefixoAntigoCarregado && pNovo == _prefixoNovoCarregado &&
@@ -2481,9 +2481,9 @@ namespace ConverteIVACaixa2026.Forms
             return b;
         }
 
-        private static SimpleButton ToolBtn(string text, int x, int y, int z)
+        private static SimpleButton ToolBtn(string text, int x, int y, int width)
         {
-            var b = new SimpleButton { Text = text, Location = new Point(x, y), Size = new Size(z, 26) };
+            var b = new SimpleButton { Text = text, Location = new Point(x, y), Size = new Size(width, 26) };
             b.Appearance.Font             = new Font("Segoe UI", 10f);
             b.Appearance.Options.UseFont  = true;
             return b;
