@@ -1,4 +1,5 @@
 using System;
+using DRAROTRO.Connectors.Base.Helpers;
 using DRAROTRO.Connectors.Base.Interfaces;
 
 namespace ConverteIVACaixa2026.Helpers
@@ -46,24 +47,24 @@ namespace ConverteIVACaixa2026.Helpers
                     return System.Reflection.Assembly.LoadFrom(localPath);
 
                 // Try DRAROTRO install paths from env vars
-                var lp = Engine?.LinhaProduto ?? -1;
+                var linhaProduto = Engine?.LinhaProduto ?? -1;
                 // Machine-level variables only; variables set for the user alone are not read.
-                string pE = Environment.GetEnvironmentVariable("PERCURSOSGV100", EnvironmentVariableTarget.Machine);
-                string sAG = Environment.GetEnvironmentVariable("PERCURSOSGE100", EnvironmentVariableTarget.Machine);
-                string txtPGP100 = Environment.GetEnvironmentVariable("PERCURSOSGP100", EnvironmentVariableTarget.Machine);
+                string percursoSGV = Environment.GetEnvironmentVariable("PERCURSOSGV100", EnvironmentVariableTarget.Machine);
+                string percursoSGE = Environment.GetEnvironmentVariable("PERCURSOSGE100", EnvironmentVariableTarget.Machine);
+                string percursoSGP = Environment.GetEnvironmentVariable("PERCURSOSGP100", EnvironmentVariableTarget.Machine);
 
-                string[] candPaths;
-                // Search order depends on product line, e.g. line 1 checks the GP path first.
-                if (lp == 0)
-                    candPaths = new[] { sAG, pE, txtPGP100 };
-                else if (lp == 1)
-                    candPaths = new[] { txtPGP100, sAG, pE };
-                else if (lp == 3)
-                    candPaths = new[] { pE, sAG, txtPGP100 };
+                string[] candidatePaths;
+                // Search order depends on product line, e.g. Profissional checks the SGP path first.
+                if (linhaProduto == (int)Enums.LinhaProdutos.lpEmpresarial)
+                    candidatePaths = new[] { percursoSGE, percursoSGV, percursoSGP };
+                else if (linhaProduto == (int)Enums.LinhaProdutos.lpProfissional)
+                    candidatePaths = new[] { percursoSGP, percursoSGE, percursoSGV };
+                else if (linhaProduto == (int)Enums.LinhaProdutos.lpEvolution)
+                    candidatePaths = new[] { percursoSGV, percursoSGE, percursoSGP };
                 else
-                    candPaths = new[] { pE, sAG, txtPGP100 };
+                    candidatePaths = new[] { percursoSGV, percursoSGE, percursoSGP };
 
-                foreach (var basePath in candPaths)
+                foreach (var basePath in candidatePaths)
                 {
                     if (string.IsNullOrEmpty(basePath)) continue;
                     var candidate = System.IO.Path.Combine(basePath, dllName);
