@@ -230,11 +230,11 @@ namespace DRAROTRO.Connectors.Base.Helpers
         {
             try
             {
-                using (RegistryKey Tool = DrarotroKey(ErpVersion, linha))
+                using (RegistryKey produto = DrarotroKey(ErpVersion, linha))
                 {
-                    if (Tool == null) return null;
+                    if (produto == null) return null;
 
-                    return Tool.GetSubKeyNames();
+                    return produto.GetSubKeyNames();
                 }
             }
             catch
