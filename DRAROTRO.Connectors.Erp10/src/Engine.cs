@@ -294,7 +294,7 @@ namespace DRAROTRO.Connectors.Erp10
             config.PwdUtilizador = Password;
             config.VersaoPrincipal = "10.00";
             config.LicVersaoMinima = "10.00";
-            config.CommandLine = string.Format("\\I{0}", (Object)Instancia);
+            config.CommandLine = string.Format("\\I{0}", Instancia);
             if (!_Context.AbrePlataforma(apl, Context.Instancia))
                 throw new Exception("Erro ao iniclializar Plaforma");
 
@@ -439,20 +439,20 @@ namespace DRAROTRO.Connectors.Erp10
             // The first three characters name the module, so a name shorter than three throws. For
             // example "GcpBeArtigo" gives module "Gcp", assembly "GcpBE100" and type
             // "GcpBE100.GcpBEArtigo".
-            string plataforma = beName.Substring(0, 3);
+            string modulo = beName.Substring(0, 3);
 
             // Fixed-asset entities live in the "Eap" assemblies, not under their "Imo" prefix.
-            if (plataforma.ToUpper().Equals("IMO"))//Imobilizado
-                plataforma = "Eap";
+            if (modulo.ToUpper().Equals("IMO"))//Imobilizado
+                modulo = "Eap";
 
             // Replace changes every "Be" in the name, not only the module suffix.
             if (Context.Version == "100") //Bes mudaram de nome na 100
                 beName = beName.Replace("Be", "BE");
 
-            string plataforma2 = $"{plataforma}BE{Context.Version}";
-            string assemblyName = $"{plataforma}BE{Context.Version}.{beName}";
-            Assembly assembly = PRI_AssemblyResolve(plataforma2);
-            return Activator.CreateInstance(assembly.GetType(assemblyName));
+            string assemblyName = $"{modulo}BE{Context.Version}";
+            string typeName = $"{modulo}BE{Context.Version}.{beName}";
+            Assembly assembly = PRI_AssemblyResolve(assemblyName);
+            return Activator.CreateInstance(assembly.GetType(typeName));
         }
 
         private Assembly PRI_AssemblyResolve(string fileName)
@@ -467,12 +467,12 @@ namespace DRAROTRO.Connectors.Erp10
                 0 => "E",
                 _ => "P"
             };
-            var f = Environment.GetEnvironmentVariable("PERCURSOSG" + edicao + "100", EnvironmentVariableTarget.Machine);
-            var n = new AssemblyName(fileName);
+            var folder = Environment.GetEnvironmentVariable("PERCURSOSG" + edicao + "100", EnvironmentVariableTarget.Machine);
+            var assemblyName = new AssemblyName(fileName);
 
             // Path.Combine throws if the variable is not set at machine level. A missing dll gives
             // null, and the caller then fails on assembly.GetType.
-            var path = Path.Combine(f, n.Name + ".dll");
+            var path = Path.Combine(folder, assemblyName.Name + ".dll");
 
             if (File.Exists(path))
                 return Assembly.LoadFile(path);

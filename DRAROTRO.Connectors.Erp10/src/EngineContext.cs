@@ -106,14 +106,14 @@ namespace DRAROTRO.Connectors.Erp10
                 // The platform returns an OLE DB style string; it is parsed with the OLE DB
                 // builder and rebuilt as a SqlClient string with the same catalog, server and SQL
                 // login.
-                OleDbConnectionStringBuilder ConnectionString = new OleDbConnectionStringBuilder(_ConnectionString);
+                OleDbConnectionStringBuilder oleDbConnectionString = new OleDbConnectionStringBuilder(_ConnectionString);
 
                 // Accepts either the "database"/"server" keys or "Initial Catalog"/"Data Source";
                 // if neither key is present the indexer yields null and ToString throws.
-                connectionStringBuilder.InitialCatalog = (ConnectionString.ContainsKey("database") ? ConnectionString["database"] : ConnectionString["Initial Catalog"]).ToString();
-                connectionStringBuilder.DataSource = (ConnectionString.ContainsKey("server") ? ConnectionString["server"] : ConnectionString["Data Source"]).ToString();
-                connectionStringBuilder.UserID = ConnectionString["User Id"].ToString(); ;
-                connectionStringBuilder.Password = ConnectionString["Password"].ToString();
+                connectionStringBuilder.InitialCatalog = (oleDbConnectionString.ContainsKey("database") ? oleDbConnectionString["database"] : oleDbConnectionString["Initial Catalog"]).ToString();
+                connectionStringBuilder.DataSource = (oleDbConnectionString.ContainsKey("server") ? oleDbConnectionString["server"] : oleDbConnectionString["Data Source"]).ToString();
+                connectionStringBuilder.UserID = oleDbConnectionString["User Id"].ToString();
+                connectionStringBuilder.Password = oleDbConnectionString["Password"].ToString();
                 // 600 seconds, compared with the SqlClient default of 15.
                 connectionStringBuilder.ConnectTimeout = 600;
 
@@ -129,13 +129,13 @@ namespace DRAROTRO.Connectors.Erp10
                 // this value is not cached.
                 string databaseName = Plataforma.BaseDados.DaNomeBDdoPRIEMPRE();
 
-                OleDbConnectionStringBuilder ConnectionString = new OleDbConnectionStringBuilder(Plataforma.BaseDados.DaConnectionString(databaseName, Instancia));
+                OleDbConnectionStringBuilder oleDbConnectionString = new OleDbConnectionStringBuilder(Plataforma.BaseDados.DaConnectionString(databaseName, Instancia));
                 SqlConnectionStringBuilder connectionStringBuilder = new SqlConnectionStringBuilder();
 
-                connectionStringBuilder.InitialCatalog = ConnectionString.ContainsKey("database") ? ConnectionString["database"].ToString() : ConnectionString["Initial Catalog"].ToString();
-                connectionStringBuilder.DataSource = ConnectionString.ContainsKey("server") ? ConnectionString["server"].ToString() : ConnectionString["Data Source"].ToString();
-                connectionStringBuilder.UserID = ConnectionString["User Id"].ToString(); ;
-                connectionStringBuilder.Password = ConnectionString["Password"].ToString();
+                connectionStringBuilder.InitialCatalog = oleDbConnectionString.ContainsKey("database") ? oleDbConnectionString["database"].ToString() : oleDbConnectionString["Initial Catalog"].ToString();
+                connectionStringBuilder.DataSource = oleDbConnectionString.ContainsKey("server") ? oleDbConnectionString["server"].ToString() : oleDbConnectionString["Data Source"].ToString();
+                connectionStringBuilder.UserID = oleDbConnectionString["User Id"].ToString();
+                connectionStringBuilder.Password = oleDbConnectionString["Password"].ToString();
                 connectionStringBuilder.ConnectTimeout = 600;
 
                 return connectionStringBuilder.ConnectionString;
@@ -149,12 +149,12 @@ namespace DRAROTRO.Connectors.Erp10
         /// </summary>
         public string GetConnectionString(string databaseName)
         {
-            OleDbConnectionStringBuilder ConnectionString = new OleDbConnectionStringBuilder(Plataforma.BaseDados.DaConnectionString(databaseName, Instancia));
+            OleDbConnectionStringBuilder oleDbConnectionString = new OleDbConnectionStringBuilder(Plataforma.BaseDados.DaConnectionString(databaseName, Instancia));
             SqlConnectionStringBuilder connectionStringBuilder = new SqlConnectionStringBuilder();
-            connectionStringBuilder.InitialCatalog = ConnectionString.ContainsKey("database") ? ConnectionString["database"].ToString() : ConnectionString["Initial Catalog"].ToString();
-            connectionStringBuilder.DataSource = ConnectionString.ContainsKey("server") ? ConnectionString["server"].ToString() : ConnectionString["Data Source"].ToString();
-            connectionStringBuilder.UserID = ConnectionString["User Id"].ToString(); ;
-            connectionStringBuilder.Password = ConnectionString["Password"].ToString();
+            connectionStringBuilder.InitialCatalog = oleDbConnectionString.ContainsKey("database") ? oleDbConnectionString["database"].ToString() : oleDbConnectionString["Initial Catalog"].ToString();
+            connectionStringBuilder.DataSource = oleDbConnectionString.ContainsKey("server") ? oleDbConnectionString["server"].ToString() : oleDbConnectionString["Data Source"].ToString();
+            connectionStringBuilder.UserID = oleDbConnectionString["User Id"].ToString();
+            connectionStringBuilder.Password = oleDbConnectionString["Password"].ToString();
             connectionStringBuilder.ConnectTimeout = 600;
 
             return connectionStringBuilder.ConnectionString;
@@ -275,13 +275,13 @@ namespace DRAROTRO.Connectors.Erp10
 
         private void LoadUserData()
         {
-            string _userName = string.Empty;
+            string userName = string.Empty;
 
             try
             {
-                _userName = WindowsIdentity.GetCurrent().Name;
+                userName = WindowsIdentity.GetCurrent().Name;
 
-                var login = Plataforma.Administrador.NovoMotorAdm.Utilizadores.DaLoginDrarotro(_userName);
+                var login = Plataforma.Administrador.NovoMotorAdm.Utilizadores.DaLoginDrarotro(userName);
                 if (login != null)
                 {
                     Utilizador = login.Utilizador;
@@ -294,7 +294,7 @@ namespace DRAROTRO.Connectors.Erp10
                     // With no mapped login, any Utilizador already set is kept; the call fails
                     // only when none is set.
                     if (string.IsNullOrEmpty(Utilizador))
-                        throw new Exception(string.Format("Invalid user {0}.", _userName));
+                        throw new Exception(string.Format("Invalid user {0}.", userName));
                 }
             }
             catch (Exception ex)

@@ -96,26 +96,26 @@ namespace DRAROTRO.Connectors.Erp10
         {
             try
             {
-                dynamic strClass;
+                dynamic acumulados;
 
                 // Version "100" uses the COM accounting class created by ProgID; any other value,
                 // including an empty one, uses the engine's AccumuladosContas.
                 if (context.Version == "100")
                 {
-                    strClass = UpgradeHelpers.SupportHelper.Support.CreateObject("CblForms100.clsCblAcumulados", "");
+                    acumulados = UpgradeHelpers.SupportHelper.Support.CreateObject("CblForms100.clsCblAcumulados", "");
                 }
                 else
                 {
-                    strClass = context.Motor.Contabilidade.AcumuladosContas;
+                    acumulados = context.Motor.Contabilidade.AcumuladosContas;
                 }
 
                 // Runs once for each distinct entry type present in TiposLancamentoExercicio for
                 // the open company, across all years. If there are no rows, nothing is rebuilt.
-                foreach (DataRow dtTipoLanc in DataHelper.GetSqlData(context.ConnectionString, "SELECT DISTINCT TipoLancamento FROM TiposLancamentoExercicio WITH (NOLOCK)").Rows)
+                foreach (DataRow tipoLanc in DataHelper.GetSqlData(context.ConnectionString, "SELECT DISTINCT TipoLancamento FROM TiposLancamentoExercicio WITH (NOLOCK)").Rows)
                 {
                     // Late-bound call: argument count and types are checked only at runtime
                     // against whichever object was picked above.
-                    strClass.ReconstrucaoAcumulados(context.Motor.DSO, dtTipoLanc["TipoLancamento"].ToString(), Exercicio, true, false, false, false, false, false, false);
+                    acumulados.ReconstrucaoAcumulados(context.Motor.DSO, tipoLanc["TipoLancamento"].ToString(), Exercicio, true, false, false, false, false, false, false);
                 }
             }
             catch (Exception)

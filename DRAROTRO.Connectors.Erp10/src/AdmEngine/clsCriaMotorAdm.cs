@@ -104,7 +104,7 @@ namespace DRAROTRO.Connectors.Erp10.AdmEngine
 
         public IList<BeEmpresa> Empresas(int localizacao = 1)
         {
-            return DataHelper.ConvertToList<BeEmpresa>((ListaEmpresas(localizacao).Tables[0]));
+            return DataHelper.ConvertToList<BeEmpresa>(ListaEmpresas(localizacao).Tables[0]);
         }
 
         public DataSet ListaEmpresas(int localizacao = 1)
