@@ -1958,8 +1958,7 @@ namespace ConverteIVACaixa2026.Forms
                 UpdatePreVisualizarStatus();
 
                 // The last session is saved automatically only after a load that succeeded.
-                var autoCfg = BuildCurrentConfig();
-                SessionConfigHelper.SaveLastSession(autoCfg);
+                SessionConfigHelper.SaveLastSession(BuildCurrentConfig());
                 return true;
             }
             catch (Exception ex)

@@ -56,9 +56,8 @@ namespace DRAROTRO.Connectors.Base.Helpers
                 // written as Name:value for every one of its properties.
                 if (method.ReturnType.IsArray)
                 {
-                    foreach (var val in (Array)method.Invoke(obj, null))
+                    foreach (var innerObj in (Array)method.Invoke(obj, null))
                     {
-                        var innerObj = val;
                         foreach (PropertyInfo innerInfo in innerObj.GetType().GetProperties())
                         {
                             System.Console.WriteLine(innerInfo.Name + ":" + innerInfo.GetGetMethod().Invoke(innerObj, null).ToString());
